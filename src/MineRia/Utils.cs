@@ -8,7 +8,18 @@ namespace MineRia
   {
       public static string SystemDataFolder()
       {
-          return Utilities.BaseCommonAppPath() + @"\";
+          return BaseCommonAppPath() + @"\";
+      }
+
+      //
+      // The program's own folder under the machine-wide application data folder, created when
+      // missing, without a trailing separator.
+      //
+      public static string BaseCommonAppPath()
+      {
+          string strPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SoccerServer");
+          Directory.CreateDirectory(strPath);
+          return strPath;
       }
 
       //

@@ -1550,7 +1550,7 @@ namespace SoccerServer
                     }
                     else
                     {
-                        objSceneClip = RallaTixTrackEvent.GetClip(objScene, SceneDirectorClipType.eXPSceneDirectorClipAnimation, "@FLIP");
+                        objSceneClip = RallaTixTrackEvent.GetClip(objScene, SceneDirectorClipType.Animation, "@FLIP");
                     }
 
                     if (objSceneClip != null)
@@ -2798,12 +2798,12 @@ namespace SoccerServer
             {
                 if (m_extraTime)
                 {
-                    strPeriodDesc = Utilities.ThIt(m_period) + " PERIOD OF EXTRA TIME";
+                    strPeriodDesc = Utils.NumberTh(m_period, false) + " PERIOD OF EXTRA TIME";
                     strPRD = m_period.ToString() + "ET";
                 }
                 else
                 {
-                    strPRD = Utilities.ThIt(m_period);
+                    strPRD = Utils.NumberTh(m_period, false);
                     strPeriodDesc = strPRD + " HALF";
                 }
             }

@@ -1,0 +1,8 @@
+namespace SolvaNex {
+	public enum TrackEventType {
+		None,
+		On,
+		Off,
+		Loop
+	}
+}
