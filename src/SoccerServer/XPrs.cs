@@ -1698,9 +1698,9 @@ namespace SoccerServer
         #region Properties
 
         /// <summary>
-        /// Resets every on-air flag, then fades out and forgets every scene cached in m_dctScenes.
-        /// Before Open creates the dictionary, the outer catch logs the failure, but the flags are
-        /// already cleared.
+        /// Resets every on-air flag, then fades out every scene cached by the engine wrapper and
+        /// forgets those in m_dctScenes. Before Open creates the engine, the outer catch logs the
+        /// failure, but the flags are already cleared.
         /// </summary>
         public void ClearAll()
         {
@@ -1713,23 +1713,7 @@ namespace SoccerServer
             try
             {
                 // A failure on one scene is logged and the loop continues with the next.
-                foreach (KeyValuePair<string, SceneObj> kvpScene in m_dctScenes)
-                {
-                    SceneObj objSceneHolder = kvpScene.Value;
-                    string strSceneName = kvpScene.Key;
-
-                    try
-                    {
-                        if (objSceneHolder.Scene.IsOnline)
-                        {
-                            objSceneHolder.Scene.SetOffline(m_xpTransFade);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        ErrorLog.Log(ErrorLogType.Error, "ClearAll scenes - unable to clear Scene '" + strSceneName + "'. Reason: " + ex.Message);
-                    }
-                }
+                m_xpEngine.ClearAllScenes(true);
 
                 m_dctScenes.Clear();
             }
@@ -2148,8 +2132,7 @@ namespace SoccerServer
         }
 
         /// <summary>
-        /// findTeamLogoPath with one argument always returns empty, so every non-empty value here
-        /// is logged as not found.
+        /// A name whose logo file is not found is logged.
         /// </summary>
         public string leagueLogo
         {
@@ -3061,7 +3044,7 @@ namespace SoccerServer
 
         private string findTeamLogoPath(string strTeam)
         {
-            return string.Empty;
+            return findTeamLogoPath(strTeam, strTeam);
         }
 
         private string findTeamLogoPath(string strTeam, string strLogoType)

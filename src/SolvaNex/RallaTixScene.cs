@@ -1326,14 +1326,14 @@ string strError = "Scene[" + Scene.Name + "]::SetTagVideo '" + strTagName + "' f
 							strFullName = xpMat.Name;						// Material name will be "^TEAM-ANA"
 
 							// The search name is cut from the material name around its carets.
-							// With a single caret not at the start, the text before it is used;
-							// with only a leading caret, the text after it is used. A name with no
-							// caret is used whole.
+							// With two carets, the text between them is used; with a single caret
+							// not at the start, the text before it; with only a leading caret, the
+							// text after it. A name with no caret is used whole.
 							int nNdx1 = strFullName.IndexOf('^');
 							if (nNdx1 >= 0) {
 								int nNdx2 = strFullName.IndexOf('^', nNdx1 + 1);
 								if (nNdx2 > nNdx1)
-									strFullName = strFullName.Substring(nNdx1, (nNdx2 - nNdx1 - 1));
+									strFullName = strFullName.Substring(nNdx1 + 1, (nNdx2 - nNdx1 - 1));
 								else if (nNdx1 > 0)
 									strFullName = strFullName.Substring(0, nNdx1);
 								else
@@ -1454,8 +1454,7 @@ string strError = "Scene[" + Scene.Name + "]::SetTagVideo '" + strTagName + "' f
 			try {
 				xpBaseShader xpShdr = null;
 				if (xpMat.GetShaderByName("Texture2D", ref xpShdr)) {
-					// The shader's name is returned, not its FileName.
-					return xpShdr.Name;
+					return xpShdr.FileName;
 				} else {
 					ErrorLog.Log(ErrorLogType.Error, "GetTagLogo - Unable to get the shader for '" + strTagName + "'");
 				}
