@@ -31,15 +31,23 @@ namespace MineRia
 
         public int ReadValueSaveIfMissing(string strSection, string strKey, int nDefault)
         {
-            int nValue = nDefault;
-            int.TryParse(ReadValueSaveIfMissing(strSection, strKey, nDefault.ToString()), out nValue);
+            int nValue;
+            if (!int.TryParse(ReadValueSaveIfMissing(strSection, strKey, nDefault.ToString()), out nValue))
+            {
+                return nDefault;
+            }
+
             return nValue;
         }
 
         public bool ReadValueSaveIfMissing(string strSection, string strKey, bool bDefault)
         {
-            bool bValue = bDefault;
-            bool.TryParse(ReadValueSaveIfMissing(strSection, strKey, bDefault.ToString()), out bValue);
+            bool bValue;
+            if (!bool.TryParse(ReadValueSaveIfMissing(strSection, strKey, bDefault.ToString()), out bValue))
+            {
+                return bDefault;
+            }
+
             return bValue;
         }
 

@@ -1712,7 +1712,7 @@ namespace SoccerServer
 
             try
             {
-                // A failure on one scene is logged and the loop continues with the next.
+                // ClearAllScenes logs a failure on one scene and goes on with the next.
                 m_xpEngine.ClearAllScenes(true);
 
                 m_dctScenes.Clear();
