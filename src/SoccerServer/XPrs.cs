@@ -153,11 +153,11 @@ namespace SoccerServer
                 strErrMsg = "Warning! " + strErrMsg;
             }
 
-            bool bCreateTempData = false;
+            bool bCreateTempData = (m_dctScenes == null);
             try
             {
-                // The engine and project are set up only on the first successful Open. Later
-                // clients reuse them and skip Init.
+                // The engine is made on the first Open, and the project is set up by every Open
+                // until one succeeds. Later clients reuse them and skip Init.
                 if (m_xpEngine == null)
                 {
                     bCreateTempData = true;
@@ -254,11 +254,6 @@ namespace SoccerServer
 
             m_bClosing = false;
 
-            if (Globals.LstClientIDs.IndexOf(strClientID) < 0)
-            {
-                Globals.LstClientIDs.Add(strClientID);
-            }
-
             try
             {
                 if (bCreateTempData)
@@ -337,11 +332,17 @@ namespace SoccerServer
                     Init();
                 }
 
+                if (Globals.LstClientIDs.IndexOf(strClientID) < 0)
+                {
+                    Globals.LstClientIDs.Add(strClientID);
+                }
+
                 return true;
             }
             catch (Exception ex)
             {
-                ErrorLog.Log(ErrorLogType.Error, "Unable to load Xpression Project File. Reason: " + ex.Message);
+                strErrMsg = "Unable to load Xpression Project File. Reason: " + ex.Message;
+                ErrorLog.Log(ErrorLogType.Error, strErrMsg);
             }
 
             return false;
@@ -1698,9 +1699,9 @@ namespace SoccerServer
         #region Properties
 
         /// <summary>
-        /// Resets every on-air flag, then fades out every scene cached by the engine wrapper and
-        /// forgets those in m_dctScenes. Before Open creates the engine, the outer catch logs the
-        /// failure, but the flags are already cleared.
+        /// Resets every on-air flag, then fades out every scene cached in m_dctScenes and by the
+        /// engine wrapper, and forgets those in m_dctScenes. Before Open creates the dictionary,
+        /// the outer catch logs the failure, but the flags are already cleared.
         /// </summary>
         public void ClearAll()
         {
@@ -1712,7 +1713,27 @@ namespace SoccerServer
 
             try
             {
-                // ClearAllScenes logs a failure on one scene and goes on with the next.
+                // A failure on one scene is logged and the loop continues with the next.
+                foreach (KeyValuePair<string, SceneObj> kvpScene in m_dctScenes)
+                {
+                    SceneObj objSceneHolder = kvpScene.Value;
+                    string strSceneName = kvpScene.Key;
+
+                    try
+                    {
+                        if (objSceneHolder.Scene.IsOnline)
+                        {
+                            objSceneHolder.Scene.SetOffline(m_xpTransFade);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorLog.Log(ErrorLogType.Error, "ClearAll scenes - unable to clear Scene '" + strSceneName + "'. Reason: " + ex.Message);
+                    }
+                }
+
+                // The scenes cached by the engine wrapper (the score bar and lower thirds) go
+                // off air too; ClearAllScenes logs a failure on one and goes on with the next.
                 m_xpEngine.ClearAllScenes(true);
 
                 m_dctScenes.Clear();
@@ -3324,7 +3345,8 @@ namespace SoccerServer
         /// Splits a team name over two lines. A name starting with an m_lstTopLines entry plus a
         /// space puts that entry on the top line. Otherwise the first word goes on top, together
         /// with the next word when the first ends in ".". Example: "St. Louis City" becomes "St.
-        /// Louis\nCity". A single word gets an empty top line: "Chelsea" becomes "\nChelsea".
+        /// Louis\nCity". A single word, or two words whose first ends in ".", gets an empty top
+        /// line: "Chelsea" becomes "\nChelsea".
         /// </summary>
         private string splitTeamName(string strTeam)
         {
@@ -3363,7 +3385,7 @@ namespace SoccerServer
                     }
                     else
                     {
-                        strFirst = "\n";
+                        strFirst = string.Empty;
                         strSecond = strTeam.Trim();
                     }
                 }
@@ -3380,13 +3402,14 @@ namespace SoccerServer
 
         private void closeXpression()
         {
-            // Only the first process named Xpression is closed, followed by a fixed 6 second wait.
+            // Only the first process named Xpression is asked to close its main window, followed
+            // by a fixed 6 second wait.
             Process[] lstProcs = Process.GetProcessesByName("Xpression");
             if (lstProcs.Length > 0)
             {
                 try
                 {
-                    lstProcs[0].Close();
+                    lstProcs[0].CloseMainWindow();
                     Thread.Sleep(6000);
                 }
                 catch (Exception ex)

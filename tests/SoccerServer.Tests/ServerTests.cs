@@ -38,12 +38,20 @@ namespace SoccerServer.Tests
         [Fact]
         public void Open_ChecksVersionAndClientsAndLoadsTheProject()
         {
-            XPrs xprs = Server.Open();
+            Server.Defaults();
+            Globals.ProjectFile = Path.Combine(Server.NewFolder(), "Missing.xpf");
+            new XPression.xpEngine().CloseProject();
+            XPrs xprs = new XPrs();
+            string strMsg = string.Empty;
+            Assert.False(xprs.Open(5, "client", ref strMsg));
+            Assert.False(xprs.IsOpened("client"));
+
+            Globals.ProjectFile = Server.ProjectFile;
+            Assert.True(xprs.Open(5, "client", ref strMsg), strMsg);
             Assert.True(xprs.IsOpened("client"));
             Assert.True(xprs.IsProjectActive);
             Assert.NotNull(xprs.Engine.GetScene("Substitutions"));
 
-            string strMsg = string.Empty;
             Assert.False(xprs.Open("other", ref strMsg));
             Assert.False(xprs.Open(4, "other", ref strMsg));
             Assert.False(xprs.Open(5, "other", ref strMsg));
