@@ -318,6 +318,7 @@ namespace SolvaNex {
 						m_xpScene.SceneDirector.Play(bWait);
 					}
 				}
+				return true;
 			} catch (System.Exception e) {
 				ErrorLog.Log(ErrorLogType.Error, "Scene[" + m_xpScene.Name + "]::SetOnlineAnim failed. Reason: " + e.Message);
 			}
@@ -368,6 +369,7 @@ namespace SolvaNex {
 							m_xpScene.SceneDirector.Position = xpTrackEvent.Position + xpTrackEvent.Duration;
 					}
 				}
+				return true;
 			} catch (System.Exception e) {
 				ErrorLog.Log(ErrorLogType.Error, "Scene[" + m_xpScene.Name + "]::SetOnlineFade failed. Reason: " + e.Message);
 			}
@@ -473,7 +475,7 @@ namespace SolvaNex {
 				}
 				// The transition is null unless the fade fallback was chosen, so all other paths
 				// cut the scene off after their animation.
-				SetOffline(xpTrans);
+				return SetOffline(xpTrans);
 			} catch (System.Exception e) {
 				ErrorLog.Log(ErrorLogType.Error, "Scene[" + m_xpScene.Name + "]::SetOfflineAnim failed. Reason: " + e.Message);
 			}
@@ -526,7 +528,7 @@ namespace SolvaNex {
 						}
 					}
 				}
-				SetOffline(xpTrans);
+				return SetOffline(xpTrans);
 			} catch (System.Exception e) {
 				ErrorLog.Log(ErrorLogType.Error, "Scene[" + m_xpScene.Name + "]::SetOfflineFade failed. Reason: " + e.Message);
 			}
@@ -702,10 +704,15 @@ namespace SolvaNex {
 				for (int i = 1; i < aryTags.Length; i++) {
 					xpBaseObject xpChild = null;
 					xpBase.GetFirstChild(out xpChild);
-					// Children are matched ignoring case, and a null sibling ends the search. Any
-					// missing path segment makes the whole result null.
-					while (xpChild != null && (string.Compare(xpChild.Name, aryTags[i], true) != 0))
+					xpBaseObject xpFirstChild = xpChild;
+					// Children are matched ignoring case, and a null sibling, or the chain coming
+					// back to the first child, ends the search. Any missing path segment makes the
+					// whole result null.
+					while (xpChild != null && (string.Compare(xpChild.Name, aryTags[i], true) != 0)) {
 						xpChild.GetNextSibling(out xpChild);
+						if (xpChild == xpFirstChild)
+							xpChild = null;
+					}
 					if (xpChild == null) {
 						xpBase = null;
 						break;
@@ -1130,6 +1137,7 @@ string strError = "Scene[" + Scene.Name + "]::SetTagLogo '" + strTagName + "' fa
 									// gives infinity or NaN; infinity lands on Wide and NaN on
 									// Square.
 									double fIconWidthRatio       = Convert.ToDouble(imgLogo.Width) / Convert.ToDouble(imgLogo.Height);
+									imgLogo.Dispose();
 									if (fIconWidthRatio > 1.25) {
 										m_eLastTagLogWidthType = LogoWidthType.Wide;
 									} else {
@@ -1553,10 +1561,9 @@ string strError = "Scene[" + Scene.Name + "]::SetTagVideo '" + strTagName + "' f
 									if (xpClip.Name.StartsWith("@"))
 										lstAnimClips.Add(xpClip);
 								}
-								// Add throws if two such tracks share a name ignoring case or
-								// collide with a fixed-track key. No try in this method catches
-								// it.
-								m_XpAnimClips.Add(xpTrack.Name.ToLower(), lstAnimClips);
+								// Tracks whose names match ignoring case share one key; the
+								// lookup by name above already gathered the clips of them all.
+								m_XpAnimClips[xpTrack.Name.ToLower()] = lstAnimClips;
 							}
 						}
 					}

@@ -297,6 +297,7 @@ namespace SolvaNex
                               ErrorLog.Log(ErrorLogType.Warning, "RallaTixEngine - failed to close current project. Reason: " + ex.Message);
                           return false;
                       }
+                      return true;
                   }
               }
               else

@@ -41,7 +41,7 @@ namespace SoccerServer.Tests
 
             Assert.True(engine.CloseProject(Server.ProjectFile));
             Assert.False(engine.IsProjectLoaded(Server.ProjectFile));
-            Assert.False(engine.CloseProject(string.Empty));
+            Assert.True(engine.CloseProject(string.Empty));
             Assert.Null(engine.ActiveProject);
             Assert.Null(engine.GetProject(strOther));
         }
@@ -185,16 +185,16 @@ namespace SoccerServer.Tests
         public void Playout_PutsScenesOnAndOffAir()
         {
             RallaTixScene scene = ScoreBar();
-            scene.SetOnlineAnim(true, true);
+            Assert.True(scene.SetOnlineAnim(true, true));
             Assert.True(scene.IsOnline);
             Assert.Equal(30, scene.SceneDirector.Position);
-            scene.SetOfflineAnim(true);
+            Assert.True(scene.SetOfflineAnim(true));
             Assert.False(scene.IsOnline);
             Assert.Equal(50, scene.SceneDirector.Position);
 
-            scene.SetOnlineFade();
+            Assert.True(scene.SetOnlineFade());
             Assert.Equal(30, scene.SceneDirector.Position);
-            scene.SetOfflineFade();
+            Assert.True(scene.SetOfflineFade());
             Assert.False(scene.IsOnline);
 
             Assert.True(scene.SetOnline(0, 30));
@@ -248,6 +248,16 @@ namespace SoccerServer.Tests
             Assert.Empty(RallaTixTrackEvent.GetActiveClipsOnTracks(scene, "@SCENE", SceneDirectorClipType.ID));
             scene.EnableAnimTrack(true, "@SCENE");
             Assert.True(track.Enabled);
+
+            string strProject = Path.Combine(Server.NewFolder(), "Tracks.xpf");
+            File.WriteAllText(strProject, "<project><scene name=\"Tracks\"><track name=\"Main\"><clip name=\"@ON\" type=\"Animation\" position=\"0\" length=\"30\" /></track>"
+                + "<track name=\"MAIN\"><clip name=\"@OFF\" type=\"Animation\" position=\"30\" length=\"20\" /></track></scene></project>");
+            RallaTixEngine engine = new RallaTixEngine();
+            Assert.True(engine.LoadProject(strProject, false));
+            RallaTixScene tracks = engine.GetScene("Tracks");
+            tracks.InitActiveTrackAnimClips();
+            Assert.NotNull(tracks.GetTrackAnimClip("@ON"));
+            Assert.NotNull(tracks.GetTrackAnimClip("@OFF"));
         }
 
         [Fact]
