@@ -95,8 +95,8 @@ namespace SolvaNex
               }
           }
           // Delete them
-          for (int conter = 0; conter < lstIDList.Count; conter++)
-              m_xpSequencer.DeleteTakeItemByID(lstIDList[conter]);
+          for (int counter = 0; counter < lstIDList.Count; counter++)
+              m_xpSequencer.DeleteTakeItemByID(lstIDList[counter]);
           // Deletion is by ID only. An ID the sequencer no longer knows, for example an item
           // already removed with its group, is passed to DeleteTakeItemByID all the same.
           lstIDList.Clear();
@@ -457,9 +457,9 @@ namespace SolvaNex
           RallaTixScene blScene = null;
           // The key keeps the original casing, unlike plain scene keys. "Intro" with tag "A" gives
           // "Intro::Tag[A]".
-          string strLowerName = strName + "::Tag[" + strTag + "]";
+          string strKey = strName + "::Tag[" + strTag + "]";
 
-          bool bSceneExists = m_dctScenes.TryGetValue(strLowerName, out blScene);
+          bool bSceneExists = m_dctScenes.TryGetValue(strKey, out blScene);
 
           // Has the scene been cached?
           if (!bSceneExists)
@@ -486,7 +486,7 @@ namespace SolvaNex
               else
               {
                   blScene = new RallaTixScene(xpScene);
-                  m_dctScenes.Add(strLowerName, blScene);
+                  m_dctScenes.Add(strKey, blScene);
               }
           }
           return blScene;

@@ -23,7 +23,7 @@ namespace SolvaNex {
 			Wide,
 			Narrow
 		}
-		private LogoWidthType m_eLastTagLogWidthType = LogoWidthType.None;
+		private LogoWidthType m_eLastTagLogoWidthType = LogoWidthType.None;
 		private List<XpObjInfo> XpObjects;
 		private static string[] ValidTagNames = {
 			"^CODE TEAM <#>",
@@ -930,7 +930,7 @@ namespace SolvaNex {
 				return new RallaTixAnimController(xpAnim);
 			return null;
 		}
-		public LogoWidthType LastTagLogoWidthType { get { return m_eLastTagLogWidthType; } }
+		public LogoWidthType LastTagLogoWidthType { get { return m_eLastTagLogoWidthType; } }
 		public bool SetTagTeamLogo(string strTagName, string strLogoPath, string strTeamCode) {
 			if (string.IsNullOrEmpty(strTagName) || string.IsNullOrEmpty(strLogoPath))
 				return false;
@@ -1065,7 +1065,7 @@ string strError = "Scene[" + Scene.Name + "]::SetTagLogo '" + strTagName + "' fa
 		public bool SetTagLogo(string strTagName, string strLogoPath) {
 			// The width type is reset first, so every early return or failure leaves
 			// LastTagLogoWidthType at None.
-			m_eLastTagLogWidthType = LogoWidthType.None;
+			m_eLastTagLogoWidthType = LogoWidthType.None;
 			if (strTagName.Length < 1 || strLogoPath.Length < 1)
 				return false;
 			bool bRtn = false;
@@ -1092,11 +1092,11 @@ string strError = "Scene[" + Scene.Name + "]::SetTagLogo '" + strTagName + "' fa
 							// and an optional second caret. "^ABC^x" gives "ABC" and "^ABC" gives
 							// "ABC". A name not starting with a caret gives an empty string, and
 							// then no file lookup happens.
-							int nClosingBracketNdx = strFullName.IndexOf('^');
-							if (nClosingBracketNdx == 0) {
-								int nOpeningBracketNdx = strFullName.IndexOf('^', 1);
-								if (nOpeningBracketNdx > nClosingBracketNdx)
-									strFullName = strFullName.Substring(1, (nOpeningBracketNdx - 1));
+							int nOpeningBracketNdx = strFullName.IndexOf('^');
+							if (nOpeningBracketNdx == 0) {
+								int nClosingBracketNdx = strFullName.IndexOf('^', 1);
+								if (nClosingBracketNdx > nOpeningBracketNdx)
+									strFullName = strFullName.Substring(1, (nClosingBracketNdx - 1));
 								else
 									strFullName = strFullName.Substring(1);
 							} else {
@@ -1139,17 +1139,17 @@ string strError = "Scene[" + Scene.Name + "]::SetTagLogo '" + strTagName + "' fa
 									double fIconWidthRatio       = Convert.ToDouble(imgLogo.Width) / Convert.ToDouble(imgLogo.Height);
 									imgLogo.Dispose();
 									if (fIconWidthRatio > 1.25) {
-										m_eLastTagLogWidthType = LogoWidthType.Wide;
+										m_eLastTagLogoWidthType = LogoWidthType.Wide;
 									} else {
 										if (fIconWidthRatio < 0.75)
-											m_eLastTagLogWidthType = LogoWidthType.Narrow;
+											m_eLastTagLogoWidthType = LogoWidthType.Narrow;
 										else
-											m_eLastTagLogWidthType = LogoWidthType.Square;
+											m_eLastTagLogoWidthType = LogoWidthType.Square;
 									}
 								} catch {
 									// Any load or measure failure is reported as Wide rather than
 									// None.
-									m_eLastTagLogWidthType = LogoWidthType.Wide;
+									m_eLastTagLogoWidthType = LogoWidthType.Wide;
 								}
 											if (string.Compare(xpShdr.FileName, strLogoFilename, true) != 0) {
 												if (xpShdr.SetFileName(strLogoFilename)) {
@@ -1531,14 +1531,14 @@ string strError = "Scene[" + Scene.Name + "]::SetTagVideo '" + strTagName + "' f
 						// They are grouped under their lower-cased full name so EnableAnimTrack
 						// can switch every track sharing a name.
 						if (xpTrack.Name.StartsWith("@")) {
-								bool bSkip = false;
+								bool bFixedTrack = false;
 								for (int k = 0; k < aryTracks.Length; k++) {
 									if (xpTrack.Name.StartsWith(aryTracks[k], StringComparison.CurrentCultureIgnoreCase)) {
-										bSkip = true;
+										bFixedTrack = true;
 										break;
 									}
 								}
-								if (bSkip) {
+								if (bFixedTrack) {
 									bool bNewKey = false;
 									lstTracks = null;
 									string strTrackName = xpTrack.Name.ToLower();
