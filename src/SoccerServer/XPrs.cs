@@ -585,7 +585,7 @@ namespace SoccerServer
 
                 bool bExtraTime = extraTime;
                 int nAddedTime = addedTime;
-                bool bPlayAnimOns = m_sceneBug.IsOnline;
+                bool bIsOnline = m_sceneBug.IsOnline;
 
                 // The clock shown on the score bar is capped at the end of the current half, and
                 // the overflow goes to a separate added-time field. This only happens while the
@@ -720,10 +720,9 @@ namespace SoccerServer
                     m_sceneBug.SetTagText(XPR_EXTRA_TIME, Globals.ExtraTimeText);
                 }
 
-                // bPlayAnimOns was captured before any tag changes. Online means the bar is
+                // bIsOnline was captured before any tag changes. Online means the bar is
                 // already up and only the sub-animations are updated. Offline means the whole
                 // scene is refilled and animated in.
-                bool bIsOnline = bPlayAnimOns;
                 if (!bIsOnline)
                 {
                     // Set the FrameBuffer and Layer if applicable
@@ -2272,7 +2271,7 @@ namespace SoccerServer
         /// </summary>
         private void sleepDuration(int nFrames)
         {
-            int nMS = (int)((double)nFrames * 33.333);
+            int nMS = (int)(nFrames * 33.333);
             if (nMS > 0)
             {
                 Thread.Sleep(nMS);
@@ -2851,20 +2850,20 @@ namespace SoccerServer
                     // "<Current>" is 9 characters long and is replaced by the computed period
                     // text. For example "END OF <Current>" puts "END OF " in front of the period
                     // description. A description of only "<Current>" leaves begin and end empty.
-                    int nRT = strSceneDesc.IndexOf(@"<Current>", StringComparison.CurrentCultureIgnoreCase);
-                    if (nRT >= 0)
+                    int nCurrentNdx = strSceneDesc.IndexOf(@"<Current>", StringComparison.CurrentCultureIgnoreCase);
+                    if (nCurrentNdx >= 0)
                     {
                         string strBegin = string.Empty;
                         string strEnd = string.Empty;
 
                         if (strSceneDesc.Length > 9)
                         {
-                            if (nRT > 0)
+                            if (nCurrentNdx > 0)
                             {
-                                strBegin = strSceneDesc.Substring(0, nRT);
+                                strBegin = strSceneDesc.Substring(0, nCurrentNdx);
                             }
 
-                            strEnd = strSceneDesc.Substring(nRT + 9);
+                            strEnd = strSceneDesc.Substring(nCurrentNdx + 9);
                         }
 
                         string strPeriod = string.Empty;
